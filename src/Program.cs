@@ -20,7 +20,7 @@ namespace ZaldaVia
         [System.Runtime.InteropServices.DllImport("user32.dll")]
         static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
        
-        private static DataLAccess dlac;
+        private static DataLAccess dlac = new DataLAccess();
 
         static void Main(string[] args)
         {
@@ -161,6 +161,116 @@ namespace ZaldaVia
                 // sends.
                 timer.Start();
             }
+        }
+
+        /// <summary>
+        /// Sends every queued row whose Status is 'Pending', in Id order, through the Send method
+        /// of its SendType, and writes the answer back to the row: 'Sent' for "Success", else
+        /// 'Failed'. Rows queued meanwhile wait for the next batch.
+        /// </summary>
+        static void ProcessPendingMessages()
+        {
+            DataTable dt = new DataTable();
+            using (SqlDataAdapter da = new SqlDataAdapter(
+                "SELECT * FROM APOS_WhatsAppQueue WHERE Status = @Status ORDER BY Id", conn))
+            {
+                da.SelectCommand.Parameters.AddWithValue("@Status", "Pending");
+                da.Fill(dt);
+            }
+
+            foreach (DataRow row in dt.Rows)
+            {
+                string result = SendQueuedMessage(row);
+
+                using (SqlCommand cmd = new SqlCommand(
+                    "UPDATE APOS_WhatsAppQueue SET Status = @Status, Result = @Result, SentOn = GETDATE() WHERE Id = @Id", conn))
+                {
+                    cmd.Parameters.AddWithValue("@Status", result == "Success" ? "Sent" : "Failed");
+                    cmd.Parameters.AddWithValue("@Result", result);
+                    cmd.Parameters.AddWithValue("@Id", row["Id"]);
+                    cmd.ExecuteNonQuery();
+                }
+
+                Log($"Message {row["Id"]} ({row["SendType"]}): {result}");
+            }
+        }
+
+        /// <summary>
+        /// Calls the Send method of the row's SendType with the row's columns; a NULL column is
+        /// passed as "".
+        /// </summary>
+        static string SendQueuedMessage(DataRow row)
+        {
+            string Col(string name) => row[name] == DBNull.Value ? "" : row[name].ToString();
+
+            string mobNo = Col("MobileNo"), custName = Col("CustName"), refNo = Col("RefNo");
+            string oldAmount = Col("OldAmount"), amount = Col("Amount"), detail = Col("Detail");
+            string smsText = Col("SMSText"), fileType = Col("FileType"), msgType = Col("MessageType"), firm = Col("Firm");
+
+            switch (Col("SendType"))
+            {
+                case "Bulk": return WHATSAPPAUTOMATION.SendBulkSms(mobNo, custName, smsText, Col("ImagePath"), Col("PdfPath"), fileType, msgType, firm);
+                case "ServiceReminder": return WHATSAPPAUTOMATION.SendBulkServiceReminderSms(mobNo, custName, detail, smsText, fileType, msgType, firm);
+                case "MembershipReminder": return WHATSAPPAUTOMATION.SendBulkMembershipReminderSms(mobNo, custName, detail, smsText, fileType, msgType, firm);
+                case "SuppCustBal": return WHATSAPPAUTOMATION.SendSuppCustBalSms(refNo, custName, mobNo, amount, smsText, msgType, firm, detail);
+                case "Bill": return WHATSAPPAUTOMATION.SendBillSms(mobNo, custName, refNo, amount, smsText, fileType, msgType, firm);
+                case "BillAdmin": return WHATSAPPAUTOMATION.SendBillAmtAdminSms(mobNo, custName, refNo, amount, smsText, fileType, msgType, firm);
+                case "ProBill": return WHATSAPPAUTOMATION.SendProBillSms(mobNo, Col("PdfPath"), fileType, msgType, firm);
+                case "BillModifyAdmin": return WHATSAPPAUTOMATION.SendBMAmtAdminSms(mobNo, custName, refNo, oldAmount, amount, smsText, fileType, msgType, firm);
+                case "BillCancelAdmin": return WHATSAPPAUTOMATION.SendBCAmtAdminSms(mobNo, custName, refNo, oldAmount, amount, smsText, fileType, msgType, firm);
+                case "Job": return WHATSAPPAUTOMATION.SendJobSms(mobNo, custName, refNo, amount, smsText, fileType, msgType, firm);
+                case "JobAdmin": return WHATSAPPAUTOMATION.SendJobAmtAdminSms(mobNo, custName, refNo, amount, smsText, fileType, msgType, firm);
+                case "JobModifyAdmin": return WHATSAPPAUTOMATION.SendJobMAmtAdminSms(mobNo, custName, refNo, oldAmount, amount, smsText, fileType, msgType, firm);
+                case "JobCancelAdmin": return WHATSAPPAUTOMATION.SendJobCAmtAdminSms(mobNo, custName, refNo, oldAmount, amount, smsText, fileType, msgType, firm);
+                case "JobRefPoint": return WHATSAPPAUTOMATION.SendJobRefPntSms(mobNo, smsText, fileType, msgType, firm);
+                case "JobPoint": return WHATSAPPAUTOMATION.SendJobPntSms(mobNo, smsText, fileType, msgType, firm);
+                case "JobPackage": return WHATSAPPAUTOMATION.SendJobPckgSms(mobNo, smsText, fileType, msgType, firm);
+                case "Appoint": return WHATSAPPAUTOMATION.SendAppointSms(mobNo, custName, refNo, amount, smsText, fileType, msgType, firm);
+                case "AppointAdmin": return WHATSAPPAUTOMATION.SendAppointAmtAdminSms(mobNo, custName, refNo, amount, smsText, fileType, msgType, firm);
+                case "AppointModifyAdmin": return WHATSAPPAUTOMATION.SendAppointMAmtAdminSms(mobNo, custName, refNo, oldAmount, amount, smsText, fileType, msgType, firm);
+                case "AppointCancelAdmin": return WHATSAPPAUTOMATION.SendAppointCAmtAdminSms(mobNo, custName, refNo, oldAmount, amount, smsText, fileType, msgType, firm);
+                case "AppointPackage": return WHATSAPPAUTOMATION.SendAppointPckgSms(mobNo, smsText, fileType, msgType, firm);
+                case "AppointRefPoint": return WHATSAPPAUTOMATION.SendAppointRefPntSms(mobNo, smsText, fileType, msgType, firm);
+                case "AppointPoint": return WHATSAPPAUTOMATION.SendAppointPntSms(mobNo, smsText, fileType, msgType, firm);
+                default: return "Unknown SendType: " + Col("SendType");
+            }
+        }
+
+        /// <summary>
+        /// Runs at most once: the first call cancels cts, so any later call returns at the guard
+        /// before repeating cleanup or exiting.
+        /// </summary>
+        static void Shutdown()
+        {
+            if (cts.IsCancellationRequested) return; // prevent double cleanup
+
+            Log("System shutdown detected. Cleaning up...");
+            cts.Cancel();
+
+            // One catch covers every step, so a throw in an early step skips the later ones, and
+            // the exit still runs.
+            try
+            {
+                timer?.Stop();
+                timer?.Dispose();
+                WHATSAPPAUTOMATION.disposewhatsapp();
+                conn?.Close();
+                conn?.Dispose();
+            }
+            catch { }
+
+            Log("Cleanup done. Exiting.");
+            Environment.Exit(0);
+        }
+        static void Log(string text)
+        {
+            try
+            {
+                // A failed write is swallowed, so logging never stops shutdown.
+                System.IO.File.AppendAllText("C:\\SLNREPORTS\\WAPPLOG.txt",
+                    $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} - {text}\r\n");
+            }
+            catch { }
         }
     }
 }
