@@ -1,6 +1,11 @@
 using System;
+using System.Configuration;
+using System.Data.SqlClient;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -8,8 +13,9 @@ using Xunit;
 namespace ZaldaVia.Tests
 {
     /// <summary>
-    /// The tests run in a run folder of their own, laid out as stubs/start lays out run/:
-    /// C:\SLNREPORTS\AJB.ini is C:/SLNREPORTS/AJB.ini below it under MONO_IOMAP=all.
+    /// The tests work in the run folder run/ that stubs/start lays out: C:\SLNREPORTS\AJB.ini is
+    /// run/C:/SLNREPORTS/AJB.ini under MONO_IOMAP=all. The stand-ins they need are started here
+    /// when nothing answers yet, and stopped when the tests end.
     /// </summary>
     public static class RunFolder
     {
@@ -28,7 +34,7 @@ namespace ZaldaVia.Tests
 
         static string Create()
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wa-tests-" + Guid.NewGuid().ToString("N"));
+            string path = System.IO.Path.Combine(Repo, "run");
             Directory.CreateDirectory(System.IO.Path.Combine(path, "C:", "SLNREPORTS"));
             Directory.SetCurrentDirectory(path);
             return path;
@@ -46,6 +52,88 @@ namespace ZaldaVia.Tests
             });
             Directory.SetCurrentDirectory(Path);
             File.WriteAllLines(Ini, lines);
+        }
+
+        static bool Answers(int port)
+        {
+            try
+            {
+                using (var client = new TcpClient())
+                {
+                    client.Connect("127.0.0.1", port);
+                    return true;
+                }
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>Runs a command of the repo in the background, its output in run/NAME.log.</summary>
+        static void Background(string name, string command, int port)
+        {
+            var process = Process.Start(new ProcessStartInfo("bash",
+                $"-c \"exec {command} >'{Path}/{name}.log' 2>&1\"") { UseShellExecute = false, WorkingDirectory = Repo });
+            EventHandler stop = (s, e) => { try { process.Kill(); } catch { } };
+            AppDomain.CurrentDomain.DomainUnload += stop;
+            AppDomain.CurrentDomain.ProcessExit += stop;
+            for (int i = 0; i < 100 && !Answers(port); i++)
+                Thread.Sleep(200);
+            Assert.True(Answers(port), name + " did not start: " + File.ReadAllText($"{Path}/{name}.log"));
+        }
+
+        /// <summary>The SQL Server stand-in on a new database made from the schema.</summary>
+        public static void Sql()
+        {
+            if (Answers(1433))
+                return;
+            File.Delete(System.IO.Path.Combine(Path, "APOS.sqlite"));
+            Background("sqlserver", "python3 stubs/sqlserver/sqlserver.py run/APOS.sqlite sql/WhatsAppAutomation.sql", 1433);
+        }
+
+        /// <summary>Runs SQL on the shop database through the program's own connection string.</summary>
+        public static object Execute(string sql, params (string name, object value)[] parameters)
+        {
+            Sql();
+            using (var con = new SqlConnection(ConfigurationManager.ConnectionStrings["SqlCon"].ConnectionString))
+            using (var cmd = new SqlCommand(sql, con))
+            {
+                foreach (var (name, value) in parameters)
+                    cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
+                con.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+    }
+
+    /// <summary>The built program started by stubs/start, in a process group of its own.</summary>
+    public sealed class ProgramRun : IDisposable
+    {
+        readonly Process process;
+
+        public ProgramRun()
+        {
+            File.Delete(RunFolder.Log);
+            process = Process.Start(new ProcessStartInfo("bash",
+                $"-c \"exec setsid stubs/start >'{RunFolder.Path}/start.log' 2>&1\"") { UseShellExecute = false, WorkingDirectory = RunFolder.Repo });
+        }
+
+        public string Log => File.Exists(RunFolder.Log) ? File.ReadAllText(RunFolder.Log) : "";
+
+        public bool WaitForLog(string text, int seconds)
+        {
+            for (int i = 0; i < seconds * 5 && !Log.Contains(text); i++)
+                Thread.Sleep(200);
+            return Log.Contains(text);
+        }
+
+        public int? WaitForExit(int seconds) => process.WaitForExit(seconds * 1000) ? process.ExitCode : (int?)null;
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+                Process.Start("kill", "-KILL -- -" + process.Id).WaitForExit();
         }
     }
 }
