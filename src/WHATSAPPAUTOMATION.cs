@@ -266,7 +266,7 @@ namespace ZaldaVia
                 if (shouldResetSession || !hasStoredSessionState)
                 {
                     wait.Until(ExpectedConditions.ElementIsVisible(
-                        By.CssSelector(csschat)));
+                        By.XPath(csschat)));
 
                     // The marker is rewritten after login, so the profile age is counted from the
                     // moment login finished, not from when the folder was created.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data.SqlClient;
 using System.Diagnostics;
@@ -6,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using System.Web.Script.Serialization;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -90,6 +92,30 @@ namespace ZaldaVia.Tests
                 return;
             File.Delete(System.IO.Path.Combine(Path, "APOS.sqlite"));
             Background("sqlserver", "python3 stubs/sqlserver/sqlserver.py run/APOS.sqlite sql/WhatsAppAutomation.sql", 1433);
+        }
+
+        /// <summary>
+        /// The WhatsApp Web stand-in, and the chromedriver folder of WASDRIVERPATH, as stubs/start
+        /// lays them out.
+        /// </summary>
+        public static void WhatsAppWeb()
+        {
+            Sql();
+            var version = Process.Start(new ProcessStartInfo("chromedriver", "--version") { UseShellExecute = false, RedirectStandardOutput = true });
+            string folder = System.IO.Path.Combine(Path, "chromedriver", version.StandardOutput.ReadToEnd().Split(' ')[1]);
+            Directory.CreateDirectory(folder);
+            Process.Start("ln", $"-sf /usr/bin/chromedriver '{folder}/chromedriver'").WaitForExit();
+            if (!Answers(443))
+                Background("whatsapp-web", "stubs/whatsapp-web/serve run", 443);
+        }
+
+        /// <summary>The messages that the WhatsApp Web stand-in has kept, oldest first.</summary>
+        public static List<Dictionary<string, object>> Messages()
+        {
+            string file = System.IO.Path.Combine(Path, "whatsapp-web", "messages.jsonl");
+            var json = new JavaScriptSerializer();
+            return (File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+                .Select(line => json.Deserialize<Dictionary<string, object>>(line)).ToList();
         }
 
         /// <summary>Runs SQL on the shop database through the program's own connection string.</summary>
