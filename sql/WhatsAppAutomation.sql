@@ -69,6 +69,29 @@ INSERT INTO APOS_SMSText (MessageType, SMSType, SMSStatus, SMSFirm, SMSText) VAL
     'Appoint {Bill/Job/AppointNo} for {CustomerName} cancelled: Rs. {Bill/Job/AppointCancelAmount}. {Firm}');
 GO
 
+-- The messages waiting to be sent: the point-of-sale system inserts rows with Status 'Pending';
+-- the back end sends them and sets Status ('Sent' or 'Failed'), Result and SentOn.
+CREATE TABLE APOS_WhatsAppQueue (
+    Id INT IDENTITY(1,1) PRIMARY KEY,
+    SendType VARCHAR(30) NOT NULL,
+    MobileNo VARCHAR(20),
+    CustName NVARCHAR(100),
+    RefNo VARCHAR(50),
+    OldAmount VARCHAR(20),
+    Amount VARCHAR(20),
+    Detail NVARCHAR(100),
+    SMSText NVARCHAR(2000),
+    ImagePath NVARCHAR(260),
+    PdfPath NVARCHAR(260),
+    FileType VARCHAR(20),
+    MessageType VARCHAR(20) NOT NULL DEFAULT 'WhatsApp',
+    Firm NVARCHAR(100),
+    Status VARCHAR(10) NOT NULL DEFAULT 'Pending',
+    Result NVARCHAR(2000),
+    SentOn DATETIME
+);
+GO
+
 CREATE PROCEDURE CALLSMSAPI
     @MessageType VARCHAR(20),
     @APIType VARCHAR(100),

@@ -168,7 +168,7 @@ namespace ZaldaVia
         /// of its SendType, and writes the answer back to the row: 'Sent' for "Success", else
         /// 'Failed'. Rows queued meanwhile wait for the next batch.
         /// </summary>
-        static void ProcessPendingMessages()
+        internal static void ProcessPendingMessages()
         {
             DataTable dt = new DataTable();
             using (SqlDataAdapter da = new SqlDataAdapter(

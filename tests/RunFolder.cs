@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
@@ -118,17 +119,25 @@ namespace ZaldaVia.Tests
                 .Select(line => json.Deserialize<Dictionary<string, object>>(line)).ToList();
         }
 
-        /// <summary>Runs SQL on the shop database through the program's own connection string.</summary>
-        public static object Execute(string sql, params (string name, object value)[] parameters)
+        public static SqlConnection Connect()
         {
             Sql();
-            using (var con = new SqlConnection(ConfigurationManager.ConnectionStrings["SqlCon"].ConnectionString))
-            using (var cmd = new SqlCommand(sql, con))
+            var con = new SqlConnection(ConfigurationManager.ConnectionStrings["SqlCon"].ConnectionString);
+            con.Open();
+            return con;
+        }
+
+        /// <summary>Runs SQL on the shop database through the program's own connection string.</summary>
+        public static DataTable Execute(string sql, params (string name, object value)[] parameters)
+        {
+            using (var con = Connect())
+            using (var da = new SqlDataAdapter(sql, con))
             {
                 foreach (var (name, value) in parameters)
-                    cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
-                con.Open();
-                return cmd.ExecuteScalar();
+                    da.SelectCommand.Parameters.AddWithValue(name, value ?? DBNull.Value);
+                var dt = new DataTable();
+                da.Fill(dt);
+                return dt;
             }
         }
     }
