@@ -237,15 +237,15 @@ namespace ZaldaVia
         }
 
         /// <summary>
-        /// Runs at most once: the first call cancels cts, so any later call returns at the guard
-        /// before repeating cleanup or exiting.
+        /// Cancels cts only once cleanup is done, since that releases Main's wait and ends the
+        /// process; a later call, such as the one from the ProcessExit that the exit raises,
+        /// returns at the guard before repeating cleanup or exiting.
         /// </summary>
         static void Shutdown()
         {
             if (cts.IsCancellationRequested) return; // prevent double cleanup
 
             Log("System shutdown detected. Cleaning up...");
-            cts.Cancel();
 
             // One catch covers every step, so a throw in an early step skips the later ones, and
             // the exit still runs.
@@ -260,6 +260,7 @@ namespace ZaldaVia
             catch { }
 
             Log("Cleanup done. Exiting.");
+            cts.Cancel();
             Environment.Exit(0);
         }
         static void Log(string text)

@@ -30,9 +30,9 @@ namespace ZaldaVia.Tests
             string amount = null, string detail = null, string text = null, string image = null, string pdf = null,
             string fileType = null, string firm = Firm)
         {
-            queued.Add(new (string, object)[] { ("@SendType", sendType), ("@MobileNo", mobile), ("@CustName", name),
-                ("@RefNo", refNo), ("@OldAmount", oldAmount), ("@Amount", amount), ("@Detail", detail), ("@SMSText", text),
-                ("@ImagePath", image), ("@PdfPath", pdf), ("@FileType", fileType), ("@Firm", firm) });
+            queued.Add(new (string, object)[] { ("SendType", sendType), ("MobileNo", mobile), ("CustName", name),
+                ("RefNo", refNo), ("OldAmount", oldAmount), ("Amount", amount), ("Detail", detail), ("SMSText", text),
+                ("ImagePath", image), ("PdfPath", pdf), ("FileType", fileType), ("Firm", firm) });
         }
 
         /// <summary>
@@ -44,9 +44,7 @@ namespace ZaldaVia.Tests
             long last = Convert.ToInt64(RunFolder.Execute("SELECT COALESCE(MAX(Id), 0) FROM APOS_WhatsAppQueue").Rows[0][0]);
             int before = RunFolder.Messages().Count;
             foreach (var row in queued)
-                RunFolder.Execute("INSERT INTO APOS_WhatsAppQueue (SendType, MobileNo, CustName, RefNo, OldAmount, Amount, Detail, SMSText, "
-                    + "ImagePath, PdfPath, FileType, Firm) VALUES (@SendType, @MobileNo, @CustName, @RefNo, @OldAmount, @Amount, "
-                    + "@Detail, @SMSText, @ImagePath, @PdfPath, @FileType, @Firm)", row);
+                RunFolder.Queue(row);
 
             using (var con = RunFolder.Connect())
             {

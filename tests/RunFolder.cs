@@ -127,6 +127,11 @@ namespace ZaldaVia.Tests
             return con;
         }
 
+        /// <summary>Queues a message as the point-of-sale system does.</summary>
+        public static void Queue(params (string column, object value)[] values) =>
+            Execute($"INSERT INTO APOS_WhatsAppQueue ({string.Join(", ", values.Select(v => v.column))}) "
+                + $"VALUES ({string.Join(", ", values.Select(v => "@" + v.column))})", values.Select(v => ("@" + v.column, v.value)).ToArray());
+
         /// <summary>Runs SQL on the shop database through the program's own connection string.</summary>
         public static DataTable Execute(string sql, params (string name, object value)[] parameters)
         {
@@ -142,7 +147,10 @@ namespace ZaldaVia.Tests
         }
     }
 
-    /// <summary>The built program started by stubs/start, in a process group of its own.</summary>
+    /// <summary>
+    /// The built program started by stubs/start on a terminal of its own (script), as a user
+    /// starts it; disposing it presses Ctrl+C if it still runs.
+    /// </summary>
     public sealed class ProgramRun : IDisposable
     {
         readonly Process process;
@@ -151,24 +159,31 @@ namespace ZaldaVia.Tests
         {
             File.Delete(RunFolder.Log);
             process = Process.Start(new ProcessStartInfo("bash",
-                $"-c \"exec setsid stubs/start >'{RunFolder.Path}/start.log' 2>&1\"") { UseShellExecute = false, WorkingDirectory = RunFolder.Repo });
+                $"-c \"exec script -qfec stubs/start /dev/null >'{RunFolder.Path}/start.log' 2>&1 </dev/null\"") { UseShellExecute = false, WorkingDirectory = RunFolder.Repo });
         }
 
         public string Log => File.Exists(RunFolder.Log) ? File.ReadAllText(RunFolder.Log) : "";
 
-        public bool WaitForLog(string text, int seconds)
+        public bool WaitForLog(string text, int seconds, int times = 1)
         {
-            for (int i = 0; i < seconds * 5 && !Log.Contains(text); i++)
+            Func<bool> seen = () => Log.Split(new[] { text }, StringSplitOptions.None).Length > times;
+            for (int i = 0; i < seconds * 5 && !seen(); i++)
                 Thread.Sleep(200);
-            return Log.Contains(text);
+            return seen();
         }
 
         public int? WaitForExit(int seconds) => process.WaitForExit(seconds * 1000) ? process.ExitCode : (int?)null;
 
+        /// <summary>Ctrl+C: SIGINT to the program, which runs on the terminal of script.</summary>
+        public void CtrlC() => Process.Start("pkill", "-INT -f \"^mono .*WhatsAppAutomation.exe\"").WaitForExit();
+
         public void Dispose()
         {
-            if (!process.HasExited)
-                Process.Start("kill", "-KILL -- -" + process.Id).WaitForExit();
+            if (process.HasExited)
+                return;
+            CtrlC();
+            if (WaitForExit(60) == null)
+                process.Kill();
         }
     }
 }
