@@ -355,6 +355,13 @@ def login_answer():
             + done())
 
 
+def connect():
+    """A connection to the data file, in autocommit, with T-SQL's GETDATE()."""
+    db = sqlite3.connect(DB_PATH, isolation_level=None, check_same_thread=False, timeout=30)
+    db.create_function("GETDATE", 0, lambda: datetime.datetime.now().strftime("%Y-%m-%d %H:%M:%S"))
+    return db
+
+
 class Session(socketserver.StreamRequestHandler):
     def read_message(self):
         kind, data = None, b""
@@ -376,8 +383,7 @@ class Session(socketserver.StreamRequestHandler):
         self.wfile.flush()
 
     def handle(self):
-        db = sqlite3.connect(DB_PATH, isolation_level=None, check_same_thread=False, timeout=30)
-        db.create_function("GETDATE", 0, lambda: datetime.datetime.now().strftime("%Y-%m-%d %H:%M:%S"))
+        db = connect()
         try:
             while True:
                 kind, data = self.read_message()
@@ -422,8 +428,7 @@ def main():
     if len(sys.argv) < 2:
         sys.exit(__doc__)
     DB_PATH = sys.argv[1]
-    db = sqlite3.connect(DB_PATH, isolation_level=None)
-    db.create_function("GETDATE", 0, lambda: datetime.datetime.now().strftime("%Y-%m-%d %H:%M:%S"))
+    db = connect()
     for path in sys.argv[2:]:
         run_file(db, path)
     db.close()
