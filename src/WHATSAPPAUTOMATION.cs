@@ -285,8 +285,8 @@ namespace ZaldaVia
 
 
         /// <summary>
-        /// Returns the driver folder whose name sorts last, or the base path itself when there are
-        /// no subfolders. On failure it logs and rethrows.
+        /// Returns the driver folder with the highest version in its name, or the base path itself
+        /// when there are no subfolders. On failure it logs and rethrows.
         /// </summary>
         static string GetLatestChromeDriverFolder()
         {
@@ -296,11 +296,11 @@ namespace ZaldaVia
                     throw new DirectoryNotFoundException(
                         "ChromeDriver base path not found: " + driverbasepath);
 
-                // The ordering is a plain string sort, not a version sort. For example, "9.0"
-                // sorts after "10.0" and would be picked over it.
+                // Folder names are ordered as versions, so "10.0" is picked over "9.0"; a name
+                // that is no version sorts below every version.
                 string driverRoot =
                     Directory.GetDirectories(driverbasepath)
-                             .OrderByDescending(f => f)
+                             .OrderByDescending(f => Version.TryParse(Path.GetFileName(f), out Version v) ? v : new Version())
                              .FirstOrDefault()
                     ?? driverbasepath;
 
@@ -1613,9 +1613,7 @@ namespace ZaldaVia
         }
 
         /// <summary>
-        /// The caller passes the final text, so no placeholders are filled here. This method does
-        /// not create a connection; it uses the one left in con by an earlier Send call, so one of
-        /// those must have run first.
+        /// The caller passes the final text, so no placeholders are filled here.
         /// </summary>
         public static string SendJobRefPntSms(string mobNo, string passsmstext, string fileType, string passdefmsgtype, string firm)
         {
@@ -1623,6 +1621,8 @@ namespace ZaldaVia
 
             try
             {
+                dlac.CreateConnection();
+                con = new SqlConnection(dlac.SqlCon.ConnectionString);
                 cmd = new SqlCommand("CALLSMSAPI", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@MessageType", passdefmsgtype);
@@ -1676,6 +1676,8 @@ namespace ZaldaVia
 
             try
             {
+                dlac.CreateConnection();
+                con = new SqlConnection(dlac.SqlCon.ConnectionString);
                 cmd = new SqlCommand("CALLSMSAPI", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@MessageType", passdefmsgtype);
@@ -1729,6 +1731,8 @@ namespace ZaldaVia
 
             try
             {
+                dlac.CreateConnection();
+                con = new SqlConnection(dlac.SqlCon.ConnectionString);
                 cmd = new SqlCommand("CALLSMSAPI", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@MessageType", passdefmsgtype);
@@ -2095,8 +2099,7 @@ namespace ZaldaVia
         }
 
         /// <summary>
-        /// Like SendJobPckgSms, it relies on con being set by an earlier call and sends the text
-        /// exactly as given.
+        /// Like SendJobPckgSms, it sends the text exactly as given.
         /// </summary>
         public static string SendAppointPckgSms(string mobNo, string passsmstext, string fileType, string passdefmsgtype, string firm)
         {
@@ -2104,6 +2107,8 @@ namespace ZaldaVia
 
             try
             {
+                dlac.CreateConnection();
+                con = new SqlConnection(dlac.SqlCon.ConnectionString);
                 cmd = new SqlCommand("CALLSMSAPI", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@MessageType", passdefmsgtype);
@@ -2157,6 +2162,8 @@ namespace ZaldaVia
 
             try
             {
+                dlac.CreateConnection();
+                con = new SqlConnection(dlac.SqlCon.ConnectionString);
                 cmd = new SqlCommand("CALLSMSAPI", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@MessageType", passdefmsgtype);
@@ -2210,6 +2217,8 @@ namespace ZaldaVia
 
             try
             {
+                dlac.CreateConnection();
+                con = new SqlConnection(dlac.SqlCon.ConnectionString);
                 cmd = new SqlCommand("CALLSMSAPI", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@MessageType", passdefmsgtype);

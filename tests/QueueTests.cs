@@ -160,17 +160,17 @@ namespace ZaldaVia.Tests
         }
 
         [Fact]
-        public void ReadyTextsAreSentAsGivenAfterANotice()
+        public void ReadyTextsAreSentAsGiven()
         {
             var kinds = new[] { "JobRefPoint", "JobPoint", "JobPackage", "AppointPackage", "AppointRefPoint", "AppointPoint" };
-            Queue("Bill", Customer, "Asha", "B-104", amount: "700");
             foreach (string kind in kinds)
                 Queue(kind, Customer, text: kind + ": 120 points for {CustomerName}");
+            typeof(WHATSAPPAUTOMATION).GetField("con", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
             var (rows, sent) = Process();
 
             Assert.All(rows, r => Assert.Equal(("Sent", "Success"), r));
-            Assert.Equal(kinds.Select(k => k + ": 120 points for {CustomerName}"), sent.Skip(1).Select(m => (string)m["text"]));
+            Assert.Equal(kinds.Select(k => k + ": 120 points for {CustomerName}"), sent.Select(m => (string)m["text"]));
         }
 
         [Fact]

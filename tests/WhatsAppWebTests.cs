@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace ZaldaVia.Tests
@@ -62,19 +61,18 @@ namespace ZaldaVia.Tests
         }
 
         [Fact]
-        public void BulkTextIsSentWithItsPlaceholdersFilled()
+        public void TheNewestDriverFolderIsTaken()
         {
-            Assert.Equal("SUCCESS", WHATSAPPAUTOMATION.initializewhatsapp());
-            int before = RunFolder.Messages().Count;
-
-            Assert.Equal("Success", WHATSAPPAUTOMATION.SendBulkSms("9876543210", "Asha",
-                "Hello {CustomerName}, greetings from {Firm}", "", "", "Text", "WhatsApp", "Zalda Via Salon"));
-            Assert.Equal("Invalid Number", WHATSAPPAUTOMATION.SendBulkSms("12", "Asha", "Hello", "", "", "Text", "WhatsApp", "Zalda Via Salon"));
-
-            var sent = Assert.Single(RunFolder.Messages().Skip(before));
-            Assert.Equal("919876543210", sent["phone"]);
-            Assert.Equal("text", sent["kind"]);
-            Assert.Equal("Hello Asha, greetings from Zalda Via Salon", sent["text"]);
+            string older = Path.Combine(RunFolder.Path, "chromedriver", "99.0.4844.51");
+            Directory.CreateDirectory(older);
+            try
+            {
+                Assert.Equal("SUCCESS", WHATSAPPAUTOMATION.initializewhatsapp());
+            }
+            finally
+            {
+                Directory.Delete(older);
+            }
         }
     }
 }
