@@ -95,6 +95,14 @@ namespace ZaldaVia.Tests
             Background("sqlserver", "python3 stubs/sqlserver/sqlserver.py run/APOS.sqlite sql/WhatsAppAutomation.sql", 1433);
         }
 
+        /// <summary>Stops the SQL Server stand-in; its database file run/APOS.sqlite is kept.</summary>
+        public static void StopSql()
+        {
+            Process.Start("pkill", "-f stubs/sqlserver/sqlserver.py").WaitForExit();
+            for (int i = 0; i < 50 && Answers(1433); i++)
+                Thread.Sleep(200);
+        }
+
         /// <summary>
         /// The WhatsApp Web stand-in, and the chromedriver folder of WASDRIVERPATH, as stubs/start
         /// lays them out.

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Xunit;
 
 namespace ZaldaVia.Tests
@@ -10,21 +11,26 @@ namespace ZaldaVia.Tests
         [Fact]
         public void StartGoesOnOnlyWhileTheModuleIsActive()
         {
+            RunFolder.Sql();
             try
             {
                 using (var run = new ProgramRun())
                     Assert.True(run.WaitForLog("Starting WhatsApp Console App...", 60), run.Log);
 
-                RunFolder.Execute("UPDATE APOS_ActiveFeature SET Active = 0 WHERE " + Module);
+                RunFolder.Execute("DELETE FROM APOS_ActiveFeature WHERE " + Module);
                 AssertExitsAsInactive();
 
-                RunFolder.Execute("DELETE FROM APOS_ActiveFeature WHERE " + Module);
+                // Turned off in the kept database file while the stand-in is stopped, the module is
+                // still off when stubs/start starts the stand-in on that file.
+                RunFolder.Execute("INSERT INTO APOS_ActiveFeature (Module_Name, Active) VALUES ('WhatsApp Automation', 1)");
+                RunFolder.StopSql();
+                Process.Start("sqlite3", $"'{RunFolder.Path}/APOS.sqlite' \"UPDATE APOS_ActiveFeature SET Active = 0 WHERE {Module}\"").WaitForExit();
                 AssertExitsAsInactive();
             }
             finally
             {
-                RunFolder.Execute("DELETE FROM APOS_ActiveFeature WHERE " + Module
-                    + "; INSERT INTO APOS_ActiveFeature (Module_Name, Active) VALUES ('WhatsApp Automation', 1)");
+                // The next RunFolder.Sql() makes a new database, with the module active.
+                RunFolder.StopSql();
             }
         }
 

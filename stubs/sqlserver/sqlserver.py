@@ -8,9 +8,12 @@ parameters. Any login is accepted; no encryption is offered.
 
     python3 sqlserver.py DATA.sqlite [FILE.sql ...]
 
-At start it runs each .sql file (T-SQL batches separated by GO). Only the few T-SQL forms the
-project's SQL uses are turned into SQLite: INT IDENTITY(1,1) PRIMARY KEY, GETDATE(), and
+At start it loads the procedures kept in the data file, then runs each .sql file (T-SQL batches
+separated by GO). Only the few T-SQL forms the project's SQL uses are turned into SQLite:
+INT IDENTITY(1,1) PRIMARY KEY, GETDATE(), and
 CREATE PROCEDURE name @p TYPE, ..., @out TYPE OUTPUT AS SELECT @out = col, ... FROM ...
+whose text is kept in the data file's table stand_in_procedures, as SQL Server keeps procedures
+in its database.
 """
 import datetime
 import decimal
@@ -274,6 +277,7 @@ def execute(db, sql, params, kind=0xFD):
     match = PROC_RE.match(sql)
     if match:
         create_procedure(match)
+        db.execute("INSERT OR REPLACE INTO stand_in_procedures VALUES (?, ?)", (match.group(1).lower(), sql))
         return done(kind=kind)
     out = b""
     statements = split_statements(to_sqlite(sql)) or [""]
@@ -429,6 +433,9 @@ def main():
         sys.exit(__doc__)
     DB_PATH = sys.argv[1]
     db = connect()
+    db.execute("CREATE TABLE IF NOT EXISTS stand_in_procedures (name TEXT PRIMARY KEY, definition TEXT)")
+    for (definition,) in db.execute("SELECT definition FROM stand_in_procedures").fetchall():
+        create_procedure(PROC_RE.match(definition))
     for path in sys.argv[2:]:
         run_file(db, path)
     db.close()
