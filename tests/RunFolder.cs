@@ -95,10 +95,14 @@ namespace ZaldaVia.Tests
             Background("sqlserver", "python3 stubs/sqlserver/sqlserver.py run/APOS.sqlite sql/WhatsAppAutomation.sql", 1433);
         }
 
-        /// <summary>Stops the SQL Server stand-in; its database file run/APOS.sqlite is kept.</summary>
+        /// <summary>
+        /// Stops the SQL Server stand-in, and drops the pooled connections to it; its database
+        /// file run/APOS.sqlite is kept.
+        /// </summary>
         public static void StopSql()
         {
             Process.Start("pkill", "-f stubs/sqlserver/sqlserver.py").WaitForExit();
+            SqlConnection.ClearAllPools();
             for (int i = 0; i < 50 && Answers(1433); i++)
                 Thread.Sleep(200);
         }
