@@ -652,6 +652,10 @@ namespace ZaldaVia
                 result = "Failed " + ex.ToString();
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
 
         }
 
@@ -734,6 +738,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         public static string SendBulkMembershipReminderSms(string mobno, string custname, string memshipexpirydate, string smsg, string filetype, string passdefmsgtype, string firm)
@@ -810,6 +818,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -878,6 +890,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
 
         }
@@ -967,6 +983,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -1048,6 +1068,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -1119,6 +1143,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
         }
 
@@ -1202,6 +1230,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -1282,6 +1314,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
         }
 
@@ -1369,6 +1405,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -1448,6 +1488,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
         }
 
@@ -1530,6 +1574,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -1610,6 +1658,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -1664,6 +1716,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
         }
 
@@ -1720,6 +1776,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -1774,6 +1834,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
         }
 
@@ -1855,6 +1919,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -1934,6 +2002,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
         }
 
@@ -2016,6 +2088,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -2096,6 +2172,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -2150,6 +2230,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
         }
 
@@ -2206,6 +2290,10 @@ namespace ZaldaVia
                 result = "Failed";
                 return result;
             }
+            finally
+            {
+                con?.Close();
+            }
         }
 
         /// <summary>
@@ -2260,6 +2348,10 @@ namespace ZaldaVia
                 ex.ToString();
                 result = "Failed";
                 return result;
+            }
+            finally
+            {
+                con?.Close();
             }
         }
 
