@@ -334,7 +334,7 @@ namespace ZaldaVia
                 driver?.Quit();
                 driver?.Dispose();
 
-                return "SUCCESS"; ;
+                return "SUCCESS";
             }
             catch (Exception ex)
             {
@@ -1439,7 +1439,7 @@ namespace ZaldaVia
                 {
                     smstext = smstext.Replace("{CustomerName}", string.IsNullOrEmpty(custName) ? "Customer" : custName)
                     .Replace("{Bill/Job/AppointNo}", invoiceNo)
-                    .Replace("{Bill/Job/AppointAmount}", amount).Replace("{Firm}", firm); ;
+                    .Replace("{Bill/Job/AppointAmount}", amount).Replace("{Firm}", firm);
 
                     cmd = new SqlCommand("CALLSMSAPI", con);
                     cmd.CommandType = CommandType.StoredProcedure;
