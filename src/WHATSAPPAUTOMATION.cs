@@ -849,7 +849,7 @@ namespace ZaldaVia
 
                 // scname fills both {SuppName} and {CustName}, so one template works for suppliers
                 // and customers alike.
-                smstext = smsg.ToString().Replace("{SuppName}", scname).Replace("{CustName}", scname).Replace("{Amount}", remamount).Replace("{Firm}", firm);
+                smstext = smsg.Replace("{SuppName}", scname).Replace("{CustName}", scname).Replace("{Amount}", remamount).Replace("{Firm}", firm);
 
                 url = url + mobno;
 
