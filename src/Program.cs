@@ -44,7 +44,7 @@ namespace ZaldaVia
 
             // Hide only after the active check, so a run that exits early never hides the console.
             var handle = GetConsoleWindow();
-            ShowWindow(handle, SW_HIDE); // <-- hide immediately at startup
+            ShowWindow(handle, SW_HIDE);
 
             Log("Starting WhatsApp Console App...");
            
